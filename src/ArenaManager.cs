@@ -85,7 +85,7 @@ public class ArenaManager : MonoBehaviour
         if (progressSlider != null)
         {
             progressSlider.maxValue = totalEnemiesToKill;
-            progressSlider.value = 0;
+            progressSlider.value = enemiesKilled;
         }
 
         // 2. Ждём, пока все враги умрут
@@ -133,9 +133,6 @@ public class ArenaManager : MonoBehaviour
             for (int i = 0; i < entry.count; i++)
             {
                 SpawnEnemy(entry, sp.transform);
-                // Counted even when SpawnEnemy spawns nothing for an empty prefab array, which
-                // would keep the kill wait from finishing.
-                totalEnemiesToKill++; // ← Учитываем врага
 
                 // No wait after the last enemy, so the next entry's delay starts right away.
                 if (i < entry.count - 1)
@@ -154,6 +151,7 @@ public class ArenaManager : MonoBehaviour
         // picked.
         GameObject prefab = entry.enemyPrefabs[Random.Range(0, entry.enemyPrefabs.Length)];
         GameObject enemy = Instantiate(prefab, spawnPoint.position, Quaternion.identity);
+        totalEnemiesToKill++; // ← Учитываем врага
     }
 
     public void OnEnemyKilled()
