@@ -85,6 +85,8 @@ public static class Scenes
 
         GameObject playerObject = Body("Player", "Player", 0.5f);
         PlayerController player = playerObject.AddComponent<PlayerController>();
+        player.maxHealth = 200f;
+        player.attackDamage = 25;
         playerObject.AddComponent<SpriteRenderer>();
         playerObject.AddComponent<Animator>().AddEvent("Attack", "PerformAttackHit", 0.2f);
         playerObject.AddComponent<AudioSource>();

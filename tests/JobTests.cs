@@ -116,7 +116,7 @@ public class JobTests : Play
         GameObject player = Obj("Player");
         Assert.Equal(LayerMask.NameToLayer("PlayerRolling"), player.layer);
         player.GetComponent<PlayerController>().TakeDamage(50f, Vector2.zero);
-        Assert.Equal(100f, Health);
+        Assert.Equal(200f, Health);
         Run("wait 0.4");
         Assert.Equal(0, player.layer);
         Assert.InRange(Player.position.y, -4.2f, -3.4f);
@@ -152,11 +152,11 @@ public class JobTests : Play
         Quiet();
         Spawn(MeleePrefab, 1f, 0f);
         Run("wait 0.5");
-        Assert.Equal(85f, Health);
+        Assert.Equal(185f, Health);
         Assert.True(Player.position.x < -0.1f);
         Spawn(Get<MeleeEnemy>("MeleeEnemy(Clone)").healthPickupPrefab, Player.position.x, 0f);
         Run("wait 0.1");
-        Assert.Equal(100f, Health);
+        Assert.Equal(200f, Health);
         Assert.Equal(0, Count("HealthPickup(Clone)"));
         Obj("Player").GetComponent<PlayerController>().TakeDamage(1000f, Vector2.zero);
         Assert.Equal(0f, Health);
@@ -193,9 +193,9 @@ public class JobTests : Play
         Run("wait 0.6");
         Assert.True(enemy.GetComponent<Animator>().GetBool("IsJumping"));
         Run("wait 0.5");
-        Assert.Equal(85f, Health);
+        Assert.Equal(185f, Health);
         Run("wait 1.3");
-        Assert.Equal(70f, Health);
+        Assert.Equal(170f, Health);
 
         float x = enemy.transform.position.x;
         enemy.GetComponent<MeleeEnemy>().dropChance = 1f;
@@ -219,7 +219,7 @@ public class JobTests : Play
         Run("wait 0.35");
         Assert.Equal(1, Count("Projectile(Clone)"));
         Run("wait 1");
-        Assert.Equal(88f, Health);
+        Assert.Equal(188f, Health);
         Assert.Equal(0, Count("Projectile(Clone)"));
         Assert.Equal(4f, shooter.transform.position.x);
         GameObject close = Spawn(FlyingPrefab, Player.position.x, Player.position.y + 2f);
@@ -244,7 +244,7 @@ public class JobTests : Play
         float first = anim.GetFloat("AttackType");
         Run("wait 3.2");
         Assert.NotEqual(first, anim.GetFloat("AttackType"));
-        Assert.Equal(45f, Health);
+        Assert.Equal(145f, Health);
 
         BossController controller = boss.GetComponent<BossController>();
         float x = boss.transform.position.x;
