@@ -108,10 +108,8 @@ namespace UnityEngine
             {
                 var ps = m.GetParameters();
                 object[] args = null;
-                if (ps.Length == 1 && arg != null && ps[0].ParameterType.IsInstanceOfType(arg))
+                if (ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(arg))
                     args = new[] { arg };
-                else if (ps.Length == 1 && (arg is int || arg is float) && (ps[0].ParameterType == typeof(int) || ps[0].ParameterType == typeof(float)))
-                    args = new[] { Convert.ChangeType(arg, ps[0].ParameterType) };
                 else if (ps.Length != 0 || arg != null)
                     continue;
                 try { m.Invoke(mb, args); }

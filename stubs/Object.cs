@@ -17,7 +17,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name;
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) =>
             Engine.Instantiate(original, position, rotation);
