@@ -119,11 +119,11 @@ namespace UnityEngine
             return false;
         }
 
-        internal static void Load(int index)
+        internal static void Load(int index, object asked)
         {
             if (index < 0 || index >= scenes.Count)
             {
-                Debug.LogError($"Scene {index} couldn't be loaded: it is not registered");
+                Debug.LogError($"Scene '{asked}' couldn't be loaded: it is not registered");
                 return;
             }
             foreach (var g in objects.ToArray()) DestroyNow(g);
@@ -253,13 +253,7 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName)
-        {
-            int index = Engine.SceneIndex(sceneName);
-            if (index < 0) Debug.LogError($"Scene '{sceneName}' couldn't be loaded: it is not registered");
-            else Engine.Load(index);
-        }
-
-        public static void LoadScene(int sceneBuildIndex) => Engine.Load(sceneBuildIndex);
+        public static void LoadScene(string sceneName) => Engine.Load(Engine.SceneIndex(sceneName), sceneName);
+        public static void LoadScene(int sceneBuildIndex) => Engine.Load(sceneBuildIndex, sceneBuildIndex);
     }
 }
