@@ -151,6 +151,7 @@ public class FlyingEnemy : MonoBehaviour
     void Die()
     {
         isDead = true;
+        StopAllCoroutines();
         anim.SetTrigger("Death");
         
         ArenaManager arena = FindObjectOfType<ArenaManager>();

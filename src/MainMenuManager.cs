@@ -21,6 +21,7 @@ public class MainMenuManager : MonoBehaviour
         float savedVol = PlayerPrefs.GetFloat("Volume", 1f);
         float savedSens = PlayerPrefs.GetFloat("MouseSensitivity", 1f);
         volumeSlider.value = savedVol;
+        AudioListener.volume = savedVol;
         sensitivitySlider.value = savedSens;
 
         anim.GetComponent<Animator>();

@@ -211,6 +211,7 @@ public class MeleeEnemy : MonoBehaviour
     void Die()
     {
         isDead = true;
+        StopAllCoroutines();
         anim.SetTrigger("Death");
 
         ArenaManager arena = FindObjectOfType<ArenaManager>();

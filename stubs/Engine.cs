@@ -33,6 +33,7 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Application.quitting = false;
             Input.Reset();
+            AudioListener.volume = 1f;
         }
 
         /// <summary>Scenes take build indices in the order they are added.</summary>

@@ -30,6 +30,7 @@ public class JobTests : Play
         PlayerPrefs.path = PlayerPrefs.path;
         Start("MainMenu");
         Assert.Equal(0.4f, Get<Slider>("VolumeSlider").value);
+        Assert.Equal(0.4f, AudioListener.volume);
         Assert.Equal(2.5f, Get<Slider>("SensitivitySlider").value);
     }
 
@@ -208,6 +209,14 @@ public class JobTests : Play
         Assert.Equal(1, Count("HealthPickup(Clone)"));
         Run("wait 2.1");
         Assert.True(enemy == null);
+
+        // Killed in an attack's windup or in a leap, it hurts no more.
+        Spawn(MeleePrefab, Player.position.x + 1f, Player.position.y);
+        Spawn(MeleePrefab, Player.position.x - 2.5f, Player.position.y);
+        Run("wait 0.15");
+        KillEnemies();
+        Run("wait 1");
+        Assert.Equal(170f, Health);
     }
 
     [Fact]
