@@ -305,7 +305,11 @@ public class PlayerController : MonoBehaviour
         if (CameraController.Instance != null)
         {
             // Shake runs on every swing, whether or not anything was hit.
-            CameraController.Instance.ShakeDirectional(0.15f, 0.3f, VectorFromIndex(currentAttackDir));
+            CameraController.Instance.ShakeDirectional(
+                CameraController.Instance.shakeDefaultDuration,
+                CameraController.Instance.shakeDefaultMagnitude,
+                VectorFromIndex(currentAttackDir)
+            );
         }
     }
 
