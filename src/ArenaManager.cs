@@ -64,8 +64,7 @@ public class ArenaManager : MonoBehaviour
                 Debug.LogWarning($"Точка {spPoint.name} не имеет SpawnPoint или WaveData");
                 continue;
             }
-            var routine = StartCoroutine(ProcessPoint(sp));
-            activeCoroutines.Add(routine);
+            activeCoroutines.Add(StartCoroutine(ProcessPoint(sp)));
         }
 
         if (progressSlider != null)
@@ -97,7 +96,7 @@ public class ArenaManager : MonoBehaviour
         // 3. Спавн босса
         if (bossPrefab != null && bossSpawnPoint != null)
         {
-            GameObject boss = Instantiate(bossPrefab, bossSpawnPoint.position, bossSpawnPoint.rotation);
+            Instantiate(bossPrefab, bossSpawnPoint.position, bossSpawnPoint.rotation);
             bossSpawned = true;
             Debug.Log("Босс появился!");
         }
@@ -150,7 +149,7 @@ public class ArenaManager : MonoBehaviour
         // Random.Range with ints excludes the upper bound, so any index in the array can be
         // picked.
         GameObject prefab = entry.enemyPrefabs[Random.Range(0, entry.enemyPrefabs.Length)];
-        GameObject enemy = Instantiate(prefab, spawnPoint.position, Quaternion.identity);
+        Instantiate(prefab, spawnPoint.position, Quaternion.identity);
         totalEnemiesToKill++; // ← Учитываем врага
     }
 

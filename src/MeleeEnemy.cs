@@ -168,8 +168,7 @@ public class MeleeEnemy : MonoBehaviour
     public void AttackHit()
     {
         Vector2 point = attackPoint ? (Vector2)attackPoint.position : (Vector2)transform.position + moveDirection * 0.5f;
-        float r = 1.5f;
-        Collider2D[] hits = Physics2D.OverlapCircleAll(point, r);
+        Collider2D[] hits = Physics2D.OverlapCircleAll(point, 1.5f);
         foreach (var h in hits)
         {
             if (h.CompareTag("Player"))
@@ -235,9 +234,8 @@ public class MeleeEnemy : MonoBehaviour
     {
         Gizmos.color = new Color(0, 0, 1, 0.4f);
         Gizmos.DrawWireSphere(transform.position, attackRange);
-        float r = attackRange;
         // The preview uses attackRange as the radius, which differs from the 1.5 used by
         // AttackHit.
-        Gizmos.DrawWireSphere(transform.position + transform.right * attackRange * 0.6f, r);
+        Gizmos.DrawWireSphere(transform.position + transform.right * attackRange * 0.6f, attackRange);
     }
 }

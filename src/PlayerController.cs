@@ -244,7 +244,7 @@ public class PlayerController : MonoBehaviour
         // Attack direction comes from the mouse, not movement, so the player can walk one way and
         // swing another.
         Vector2 mouseWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        Vector2 attackDir = ((Vector2)mouseWorldPos - (Vector2)transform.position).normalized;
+        Vector2 attackDir = (mouseWorldPos - (Vector2)transform.position).normalized;
         currentAttackDir = GetDirectionIndex(attackDir);
 
         animator.SetFloat("AttackDirection", currentAttackDir);
@@ -277,7 +277,6 @@ public class PlayerController : MonoBehaviour
         // damage.
         Collider2D[] hitEnemies = Physics2D.OverlapCircleAll(attackPos, attackRadius);
 
-        int actualDamage = attackDamage;
         foreach (Collider2D enemy in hitEnemies)
         {
             if (enemy.CompareTag("Enemy"))
@@ -286,17 +285,17 @@ public class PlayerController : MonoBehaviour
                 if (enemyAI)
                 {
                     // Knockback follows the four-way attack index, not the exact mouse vector.
-                    enemyAI.TakeDamage(actualDamage, VectorFromIndex(currentAttackDir) * knockbackForce);
+                    enemyAI.TakeDamage(attackDamage, VectorFromIndex(currentAttackDir) * knockbackForce);
                 }
                 FlyingEnemy flyingAI = enemy.GetComponent<FlyingEnemy>();
                 if (flyingAI)
                 {
-                    flyingAI.TakeDamage(actualDamage, VectorFromIndex(currentAttackDir) * knockbackForce);
+                    flyingAI.TakeDamage(attackDamage, VectorFromIndex(currentAttackDir) * knockbackForce);
                 }
                 BossController bossAI = enemy.GetComponent<BossController>();
                 if (bossAI)
                 {
-                    bossAI.TakeDamage(actualDamage, VectorFromIndex(currentAttackDir) * knockbackForce);
+                    bossAI.TakeDamage(attackDamage, VectorFromIndex(currentAttackDir) * knockbackForce);
                 }
             }
         }
