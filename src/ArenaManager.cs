@@ -150,7 +150,7 @@ public class ArenaManager : MonoBehaviour
         // picked.
         GameObject prefab = entry.enemyPrefabs[Random.Range(0, entry.enemyPrefabs.Length)];
         Instantiate(prefab, spawnPoint.position, Quaternion.identity);
-        totalEnemiesToKill++; // ← Учитываем врага
+        totalEnemiesToKill++; // Учитываем врага
     }
 
     public void OnEnemyKilled()

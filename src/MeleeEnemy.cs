@@ -8,7 +8,7 @@ using UnityEngine;
 public class MeleeEnemy : MonoBehaviour
 {
     /// <summary>
-    /// currentState is declared but never read or written in the shown code.
+    /// currentState is declared but never read or written.
     /// </summary>
     private enum State { Idle, Run, Jump, Attack, Hit, Death }
 

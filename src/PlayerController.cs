@@ -206,7 +206,7 @@ public class PlayerController : MonoBehaviour
     }
 
     // ===============================
-    // НОВЫЙ МЕТОД: ОПРЕДЕЛЕНИЕ НАПРАВЛЕНИЯ ДЛЯ АНИМАТОРА И ЧАЙЛДОВ
+    // ОПРЕДЕЛЕНИЕ НАПРАВЛЕНИЯ ДЛЯ АНИМАТОРА И ЧАЙЛДОВ
     // ===============================
     private void DetermineDirectionIndex(Vector2 dir)
     {
